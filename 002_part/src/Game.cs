@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class Game : MonoBehaviour{
+    public static Player player;
+}

@@ -1,0 +1,4 @@
+public interface IHealth {
+    public float Health { get; set; }
+    public float MaxHealth { get; set; }
+}
