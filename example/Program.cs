@@ -66,7 +66,7 @@ public static class Host {
                 break;
             case "set":
                 var (script, field) = Find(w[1]).GetComponents<MonoBehaviour>().Select(s => (s, f: s.GetType().GetField(w[2], all))).First(p => p.f != null);
-                Set(script, w[2], Convert.ChangeType(w[3], field.FieldType, CultureInfo.InvariantCulture));
+                field.SetValue(script, Convert.ChangeType(w[3], field.FieldType, CultureInfo.InvariantCulture));
                 script.gameObject.SendMessage("OnValidate");
                 break;
             case "menu":
