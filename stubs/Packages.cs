@@ -38,7 +38,8 @@ namespace UnityEngine.SceneManagement {
         public static void LoadScene(int sceneBuildIndex) => pending = sceneBuildIndex;
 
         public static void LoadScene(string sceneName) {
-            if (scenes.Contains(sceneName)) LoadScene(Array.IndexOf(scenes, sceneName));
+            var index = Array.IndexOf(scenes, sceneName);
+            if (index >= 0) LoadScene(index);
             else Debug.LogError($"Scene '{sceneName}' is not in the build");
         }
 
