@@ -214,8 +214,8 @@ public class Player : MonoBehaviour, IDamageable, IDamageSource {
     public float Health {
         get => health;
         set {
-            var lostHealth = health < value;
-            var gainedHealth = health > value;
+            var gainedHealth = health < value;
+            var lostHealth = health > value;
             health = value > maxHealth ? maxHealth : value;
             if (gainedHealth) {
                 onGainHealth();
@@ -231,11 +231,11 @@ public class Player : MonoBehaviour, IDamageable, IDamageSource {
         }
     }
 
-    private void onLoseHealth() {
+    private void onGainHealth() {
         OnGainHealth.Invoke();
     }
 
-    private void onGainHealth() {
+    private void onLoseHealth() {
         OnLoseHealth.Invoke();
     }
 
