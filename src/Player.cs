@@ -175,8 +175,7 @@ public class Player : MonoBehaviour, IDamageable, IDamageSource {
 
         Vector3 move = new Vector3(movmentInput.x, 0, movmentInput.y).normalized;
 
-        Vector3 axis = new Vector3(0, 1, 0);
-        move = Quaternion.AngleAxis(45, axis) * move;
+        move = Quaternion.AngleAxis(45, Vector3.up) * move;
 
 
         eyeOffset = Vector3.MoveTowards(eyeOffset,new Vector3(-movmentInput.x,movmentInput.y,0) * maxEyeOffset,10 * Time.deltaTime);

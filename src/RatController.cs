@@ -51,7 +51,7 @@ public class RatController : MonoBehaviour, IDamageSource, IDamageable, IHealth
                 anim.SetBool("Jumping", true);
 
                 // The hit is checked only at launch, never during the flight.
-                if (Physics.OverlapBox(attackPoint.position, new Vector3(1,1,1), Quaternion.identity, LayerMask.GetMask("Player")).Length != 0)
+                if (Physics.OverlapBox(attackPoint.position, Vector3.one, Quaternion.identity, LayerMask.GetMask("Player")).Length != 0)
                 {
                     Game.player.Kill();
                 }

@@ -46,9 +46,9 @@ public class SplineLineAnimate : MonoBehaviour
         for (int i = 0; i < resolution; i++)
         {
             // t runs 0 to 1 inclusive; a resolution of 100 gives steps of 1/99.
-            var t = (float)i / (float)(resolution - 1);
+            var t = (float)i / (resolution - 1);
             // A progress of 0 traces spline1, 1 traces spline2, and 0.5 the curve midway between.
-            positions[i] = Vector3.Lerp((Vector3)spline1.EvaluatePosition(t), (Vector3)spline2.EvaluatePosition(t), progress);
+            positions[i] = Vector3.Lerp(spline1.EvaluatePosition(t), spline2.EvaluatePosition(t), progress);
         }
 
         lineRenderer.SetPositions(positions);

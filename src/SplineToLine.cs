@@ -30,7 +30,7 @@ public class SplineToLine : MonoBehaviour {
     void UpdateLine() {
         lineRenderer.positionCount = resolution;
         for (int i = 0; i < resolution; i++) {
-            float t = (float)i / (float)(resolution - 1);
+            float t = (float)i / (resolution - 1);
             positions[i] = spline.EvaluatePosition(t);
         }
 
