@@ -159,7 +159,6 @@ public static class Host {
 
         var morph = Place("Morph", new Vector3(0, 0, 10));
         var line = morph.AddComponent<LineRenderer>();
-        line.positionCount = 5;
         var to = Place("Spline2", Vector3.zero, morph).AddComponent<SplineContainer>();
         to.knots = new[] { Vector3.zero, new Vector3(2, 2, 0) };
         var animate = morph.AddComponent<SplineLineAnimate>();

@@ -43,6 +43,7 @@ public class SplineLineAnimate : MonoBehaviour
 
     void UpdateLine()
     {
+        lineRenderer.positionCount = resolution;
         for (int i = 0; i < resolution; i++)
         {
             // t runs 0 to 1 inclusive; a resolution of 100 gives steps of 1/99.

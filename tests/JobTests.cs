@@ -240,6 +240,7 @@ public class JobTests {
         Near(new Vector3(1, 1, 10), line.GetPosition(2));
         Run("set Morph progress 0.5", "set Morph resolution 3");
         Near(new Vector3(2, 1, 9), line.GetPosition(2));
+        Assert.Equal(3, line.positionCount);
     }
 
     [Fact]
