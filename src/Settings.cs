@@ -28,6 +28,8 @@ public class Settings:MonoBehaviour {
     [ContextMenu("Load")]
     public void Load() {
         if (!System.IO.File.Exists(Application.persistentDataPath + "/settings.json")) return;
+        var groups = sound;
         JsonUtility.FromJsonOverwrite(System.IO.File.ReadAllText(Application.persistentDataPath + "/settings.json"),this);
+        sound = groups;
     }
 }
